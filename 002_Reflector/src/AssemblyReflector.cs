@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace Reflector
+{
+    public static class AssemblyReflector
+    {
+        public static void Init(string filePath)
+        {
+            if (!File.Exists(filePath))
+            {
+                Console.WriteLine("File does not exist. Returning.");
+                return;
+            }
+
+            var lines = File.ReadAllLines(filePath);
+            Type currentClass = null;
+
+            foreach (var line in lines)
+            {
+                if (string.IsNullOrWhiteSpace(line) || line.StartsWith("//")) continue;
+
+                if (line.StartsWith("["))
+                {
+                    var className = line.Trim('[', ']');
+                    // Without an assembly-qualified name, Type.GetType searches only the calling
+                    // assembly and mscorlib.
+                    currentClass = Type.GetType(className);
+
+                    if (currentClass == null)
+                    {
+                        Console.WriteLine($"Class '{className}' not found in the current assembly. Trying loaded assemblies...");
+                        foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                        {
+                            currentClass = asm.GetType(className);
+                            if (currentClass != null)
+                            {
+                                Console.WriteLine($"Class '{className}' found in assembly '{asm.FullName}'.");
+                                break;
+                            }
+                        }
+                    }
+
+                    if (currentClass == null)
+                    {
+                        Console.WriteLine($"Class '{className}' not found in any loaded assemblies. Skipping.");
+                    }
+                }
+                else if (currentClass != null)
+                {
+                    // Commas, spaces and '=' all separate tokens, so "public static Port = 8080"
+                    // gives [public, static, Port, 8080], and a value containing spaces keeps only
+                    // its last word.
+                    var parts = line.Split(new[] { ',', ' ', '=' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length >= 3)
+                    {
+                        // Every token before the last two is a modifier; ones the switch does not
+                        // list, such as a type name, are ignored.
+                        var visibility = parts.Take(parts.Length - 2).ToArray();
+                        var fieldName = parts[parts.Length - 2];
+                        var value = parts.Last();
+
+                        value = value.Trim('"');
+
+                        // A line must list "static" and a visibility, because GetField finds
+                        // nothing when neither Static nor Instance is set.
+                        BindingFlags flags = BindingFlags.Default;
+
+                        foreach (var vis in visibility)
+                        {
+                            switch (vis.ToLower())
+                            {
+                                case "public":
+                                    flags |= BindingFlags.Public;
+                                    break;
+                                case "private":
+                                case "protected":
+                                    flags |= BindingFlags.NonPublic;
+                                    break;
+                                case "static":
+                                    flags |= BindingFlags.Static;
+                                    break;
+                            }
+                        }
+
+                        var field = currentClass.GetField(fieldName, flags);
+                        if (field == null)
+                        {
+                            Console.WriteLine($"Field '{fieldName}' not found in class '{currentClass.FullName}'.");
+                            continue;
+                        }
+
+                        // The conversion follows the current culture's number format.
+                        var convertedValue = Convert.ChangeType(value, field.FieldType);
+                        if (field.FieldType == typeof(bool))
+                        {
+                            convertedValue = bool.Parse(value) as object;
+                        }
+                        else if (field.FieldType == typeof(double) || field.FieldType == typeof(float))
+                        {
+                            convertedValue = field.FieldType == typeof(float) ? (object)float.Parse(value) : double.Parse(value);
+                        }
+
+                        // A null target works only for static fields.
+                        field.SetValue(null, convertedValue);
+                    }
+                }
+            }
+
+            Console.WriteLine("Configuration loaded successfully.");
+        }
+    }
+}
