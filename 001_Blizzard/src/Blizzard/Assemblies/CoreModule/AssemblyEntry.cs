@@ -1,5 +1,4 @@
 using Blizzard;
-using Blizzard.Custom;
 using Blizzard.Log;
 using Blizzard.ModLoading;
 using WeldaNex.Unity.Ext;

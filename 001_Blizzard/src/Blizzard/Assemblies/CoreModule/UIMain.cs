@@ -1,6 +1,5 @@
 using System.Collections;
 using Blizzard.ModLoading;
-using Blizzard.Network;
 using Blizzard.Rule;
 using Blizzard.UI;
 using UnityEngine;
@@ -76,6 +75,7 @@ namespace Blizzard.Assemblies.CoreModule
 
       mainMenuBackgroundImage.sprite = ModLoader.mainModSprites.GetSpriteFromContent("mainmenu.background");
       Fix();
+      mainMenuBackground.AddComponent<AnimatedBackground>();
     }
 
     /// <summary>

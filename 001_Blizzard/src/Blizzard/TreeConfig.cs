@@ -1,0 +1,10 @@
+namespace Blizzard
+{
+  /// <summary>
+  /// The Enable Trees setting.
+  /// </summary>
+  public static class TreeConfig
+  {
+    public static bool GetValue = true;
+  }
+}
