@@ -30,7 +30,7 @@ public static class Program
   {
     string[] words = line.Split(' ', 2);
     string arg = words.Length > 1 ? words[1] : "";
-    GameObject target = GameObject.Find(arg.Split('=')[0]);
+    GameObject target = arg == "" ? null : GameObject.Find(arg.Split('=')[0]);
     switch (words[0])
     {
       case "load":
