@@ -4,6 +4,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Blizzard;
+using Blizzard.ModLoading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -167,6 +170,19 @@ namespace Tests
         Found(output, "^(NavAreaToolCustom|TreeAdderTool|GenericConfigurationTool.*)$"));
       // Built once in each session's UI scene.
       Assert.Equal(2, Found(output, "^  (UI Slot - T1 - Build - Configuration) \\[Button\\]$").Length);
+    }
+
+    [Fact]
+    public void ConfigurationMenu_WaitsForASessionToBegin()
+    {
+      // The game program begins a session with each UI load, so this one runs in the test's own process.
+      ModLoader.Init();
+      ModLoader.LoadSprites();
+      SceneManager.LoadScene("UI");
+      Assert.Null(GameObject.Find(Buildings + "/UI Slot - T1 - Build - Configuration"));
+      Game.Session.Begin();
+      SceneManager.LoadScene("UI");
+      Assert.NotNull(GameObject.Find(Buildings + "/UI Slot - T1 - Build - Configuration"));
     }
   }
 }

@@ -31,7 +31,10 @@ namespace Blizzard.ModLoading
       BlizzardRuntimeLogger.Log($"Starting {BlizzardData.VERSION_TEXT}");
       RuleGetter.Register();
       Game.Session.Begun += (sender, e) => OnSessionBegin?.Invoke(sender, e);
+      // Only Blizzard and the assemblies built against it can carry the attribute.
+      Assembly blizzard = typeof(ModLoader).Assembly;
       foreach (MethodInfo method in AppDomain.CurrentDomain.GetAssemblies()
+        .Where(assembly => assembly == blizzard || assembly.GetReferencedAssemblies().Any(name => name.Name == blizzard.GetName().Name))
         .SelectMany(assembly => assembly.GetTypes())
         .SelectMany(type => type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         .Where(m => m.IsDefined(typeof(AssemblyMainAttribute))))
