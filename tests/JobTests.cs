@@ -147,6 +147,7 @@ namespace Tests
 
       (output, _) = GameRun.Run(dir => File.Delete(Path.Combine(dir, "Blizzard/rules.txt")), $"hover {Menu}Button - Settings", tab, $"show {RulesList}");
       Assert.EndsWith("Content []\n", output);
+      Assert.DoesNotContain("Exception", output);
     }
 
     [Fact]

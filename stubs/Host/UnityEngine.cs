@@ -212,15 +212,15 @@ namespace UnityEngine
       foreach (var line in File.ReadAllLines(path).Where(l => l.Trim() != ""))
       {
         var parts = line.Split(':', 2);
-        var path2 = parts[0].Trim().Split('/', 2);
+        var segments = parts[0].Trim().Split('/', 2);
         if (parts.Length == 1)
         {
-          bundle.assets.Add(new Sprite { name = path2[0] });
+          bundle.assets.Add(new Sprite { name = segments[0] });
           continue;
         }
-        var prefab = bundle.LoadAsset<GameObject>(path2[0]);
-        if (prefab == null) bundle.assets.Add(prefab = new GameObject(path2[0], true));
-        var node = path2.Length == 1 ? prefab : Engine.MakePath(prefab.transform, path2[1]);
+        var prefab = bundle.LoadAsset<GameObject>(segments[0]);
+        if (prefab == null) bundle.assets.Add(prefab = new GameObject(segments[0], true));
+        var node = segments.Length == 1 ? prefab : Engine.MakePath(prefab.transform, segments[1]);
         foreach (var type in parts[1].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
           node.AddComponent(typeof(Object).Assembly.GetTypes().Single(t => t.Name == type));
       }
