@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace TMPro
 {
-  public enum HorizontalAlignmentOptions { Left, Center, Right }
+  public enum HorizontalAlignmentOptions { Left, Center }
 
   public class TMP_Text : MonoBehaviour
   {

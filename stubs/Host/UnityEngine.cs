@@ -175,9 +175,7 @@ namespace UnityEngine
     public void SetAsLastSibling() => SetSiblingIndex(parent.childCount - 1);
   }
 
-  public class Behaviour : Component { }
-
-  public class MonoBehaviour : Behaviour
+  public class MonoBehaviour : Component
   {
     internal bool started;
     public void StartCoroutine(IEnumerator routine) => Engine.Resume(new Engine.Routine { owner = this, steps = routine });
@@ -374,7 +372,7 @@ namespace UnityEngine.SceneManagement
     public string name { get; internal set; }
   }
 
-  public enum LoadSceneMode { Single, Additive }
+  public enum LoadSceneMode { Single }
 
   public static class SceneManager
   {
@@ -445,7 +443,7 @@ namespace UnityEngine.UI
 
   public class AspectRatioFitter : MonoBehaviour
   {
-    public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+    public enum AspectMode { None, EnvelopeParent }
     public AspectMode aspectMode;
     public float aspectRatio = 1;
   }
@@ -453,7 +451,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-  public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+  public enum EventTriggerType { PointerEnter, PointerClick }
 
   public class BaseEventData { }
 
