@@ -79,7 +79,7 @@ public static class Program
 
   static void Show(Transform t, string indent)
   {
-    var components = t.gameObject.GetComponentsInChildren<Component>().Where(c => c.gameObject == t.gameObject && !(c is Transform)).Select(c => c switch
+    var components = t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c switch
     {
       TMP_Text text => $"{c.GetType().Name} \"{text.text}\"",
       TMP_InputField field => $"TMP_InputField \"{field.text}\"",

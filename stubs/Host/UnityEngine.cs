@@ -76,8 +76,10 @@ namespace UnityEngine
       return c;
     }
 
+    public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+
     public T[] GetComponentsInChildren<T>() =>
-      components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
+      GetComponents<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
 
     /// <summary>
     /// Finds by path from a root object, active or not.
