@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using I2.Loc;
 using Reflector;
@@ -16,6 +17,7 @@ namespace Tests
     public static int Count;
     public static float Ratio;
     public static string Label = "old";
+    public static DayOfWeek Day;
     private static double precise = 0;
     public static double Precise => precise;
   }
@@ -40,8 +42,14 @@ namespace Tests
     [Fact]
     public void Reflector_SetsStaticFieldsAndReportsWhatItSkips()
     {
-      string output = Init("// comment\n\n[Tests.ReflectorTarget]\npublic static Flag = true\npublic static Count = 42\npublic static Ratio = 2.5\n"
-        + "public static Label = \"new\"\nprivate static precise = 0.125\npublic static Missing = 1\n[No.Such.Class]\npublic static Flag = false\n");
+      // A comma-decimal culture still reads "2.5" as two and a half; a value that does not convert skips only its line.
+      CultureInfo culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      string output = Init("// comment\n\n[Tests.ReflectorTarget]\npublic static Count = many\npublic static Flag = true\npublic static Count = 42\npublic static Ratio = 2.5\n"
+        + "public static Label = \"new\"\nprivate static precise = 0.125\npublic static Day = Friday\npublic static Missing = 1\n[No.Such.Class]\npublic static Flag = false\n");
+      CultureInfo.CurrentCulture = culture;
+      Assert.Contains("Value 'many' cannot be converted to 'Int32' for field 'Count'. Skipping.", output);
+      Assert.Equal(DayOfWeek.Friday, ReflectorTarget.Day);
       Assert.True(ReflectorTarget.Flag);
       Assert.Equal(42, ReflectorTarget.Count);
       Assert.Equal(2.5f, ReflectorTarget.Ratio);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -92,15 +93,25 @@ namespace Reflector
                             continue;
                         }
 
-                        // The conversion follows the current culture's number format.
-                        var convertedValue = Convert.ChangeType(value, field.FieldType);
-                        if (field.FieldType == typeof(bool))
+                        // Numbers are read in the invariant culture, so a decimal point is always '.';
+                        // an enum takes its member's name, and a value that does not convert skips the line.
+                        object convertedValue;
+                        try
                         {
-                            convertedValue = bool.Parse(value) as object;
+                            convertedValue = field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value) : Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture);
+                            if (field.FieldType == typeof(bool))
+                            {
+                                convertedValue = bool.Parse(value) as object;
+                            }
+                            else if (field.FieldType == typeof(double) || field.FieldType == typeof(float))
+                            {
+                                convertedValue = field.FieldType == typeof(float) ? (object)float.Parse(value, CultureInfo.InvariantCulture) : double.Parse(value, CultureInfo.InvariantCulture);
+                            }
                         }
-                        else if (field.FieldType == typeof(double) || field.FieldType == typeof(float))
+                        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
                         {
-                            convertedValue = field.FieldType == typeof(float) ? (object)float.Parse(value) : double.Parse(value);
+                            Console.WriteLine($"Value '{value}' cannot be converted to '{field.FieldType.Name}' for field '{fieldName}'. Skipping.");
+                            continue;
                         }
 
                         // A null target works only for static fields.
