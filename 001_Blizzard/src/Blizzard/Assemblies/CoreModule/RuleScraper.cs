@@ -5,6 +5,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using System;
+using System.Globalization;
 using System.Linq;
 
 namespace Blizzard.Assemblies.CoreModule
@@ -43,7 +45,7 @@ namespace Blizzard.Assemblies.CoreModule
         UIUtils.CreateHeaderRule(parent, group[0].categoryTitle, $"Category - {group[0].categoryTitle}");
         foreach (var rule in group)
         {
-          GameObject template = UIUtils.CreateRuleTemplate(parent, rule.title, rule.ruleValue.ToString());
+          GameObject template = UIUtils.CreateRuleTemplate(parent, rule.title, Convert.ToString(rule.ruleValue, CultureInfo.InvariantCulture));
 
           Button nextButton = template.transform.Find("Content/Value/Next").GetComponent<Button>();
           Button previousButton = template.transform.Find("Content/Value/Previous").GetComponent<Button>();
@@ -148,7 +150,7 @@ namespace Blizzard.Assemblies.CoreModule
       }
 
       inputField.interactable = true;
-      inputField.SetTextWithoutNotify(rule.ruleValue.ToString());
+      inputField.SetTextWithoutNotify(Convert.ToString(rule.ruleValue, CultureInfo.InvariantCulture));
 
       var saveButton = fgTransform.Find("Button")?.GetComponent<Button>();
       if (saveButton == null)
@@ -168,18 +170,19 @@ namespace Blizzard.Assemblies.CoreModule
 
         if (valueUI != null && inputField != null)
         {
-          valueUI.text = inputField.text;
           object newValue = null;
-          // Only Integer and Float are parsed; any other type passes null to UpdateConfig. Parse
-          // throws on text it cannot read, and then the editor is not destroyed.
+          // Only Integer and Float are parsed, in the invariant culture as rules.txt is; any other
+          // type passes null to UpdateConfig. Parse throws on text it cannot read, and then the
+          // row keeps its value and the editor is not destroyed.
           if (rule.ruleType == RuleType.Integer)
           {
             newValue = int.Parse(inputField.text);
           }
           if (rule.ruleType == RuleType.Float)
           {
-            newValue = float.Parse(inputField.text);
+            newValue = float.Parse(inputField.text, CultureInfo.InvariantCulture);
           }
+          valueUI.text = inputField.text;
 
           UpdateConfig(rule, newValue);
         }
