@@ -37,7 +37,7 @@ namespace Blizzard.Assemblies.CoreModule
         {
             SceneManager.sceneLoaded += OnSceneLoaded;
         }
-        private static void OnSceneLoaded(Scene scene, LoadSceneMode arg1)
+        private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             // Shown on every main menu load once the mod map cache is ready, so the popup can
             // appear more than once per run.
@@ -77,10 +77,10 @@ namespace Blizzard.Assemblies.CoreModule
             popupObject.ClearI2Loc();
             TMP_Text text = popupObject.transform.Find("Popup/Body/Body - Text").GetComponent<TextMeshProUGUI>();
             text.text = BlizzardData.VERSION_TEXT + " might contain bugs, report any bugs to @ModHelper in the snowtopia modding discord. Or visit modding-site.example.";
-            GameObject o = popupObject.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").gameObject;
-            TMP_Text okText = o.transform.Find("Text").GetComponent<TextMeshProUGUI>();
+            GameObject okObject = popupObject.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").gameObject;
+            TMP_Text okText = okObject.transform.Find("Text").GetComponent<TextMeshProUGUI>();
             okText.text = "Close";
-            Button okButton = o.GetComponent<Button>();
+            Button okButton = okObject.GetComponent<Button>();
             // Drops the template's own handlers so the button only runs the listener added in
             // ShowPopup.
             okButton.onClick.RemoveAllListeners();
@@ -89,13 +89,13 @@ namespace Blizzard.Assemblies.CoreModule
         static void ShowPopup()
         {
             GameObject canvas = GameObject.Find("MainMenuCanvas");
-            GameObject temp = GameObject.Instantiate(popupObject, canvas.transform);
-            temp.SetActive(true);
-            temp.transform.SetAsLastSibling();
-            Button okButton = temp.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").gameObject.GetComponent<Button>();
+            GameObject popup = GameObject.Instantiate(popupObject, canvas.transform);
+            popup.SetActive(true);
+            popup.transform.SetAsLastSibling();
+            Button okButton = popup.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").gameObject.GetComponent<Button>();
             okButton.onClick.AddListener(() =>
             {
-                GameObject.Destroy(temp);
+                GameObject.Destroy(popup);
                 // The first-launch install question is chained after this popup is closed.
                 BlizzardFirstHandler.Init();
             });
@@ -122,20 +122,20 @@ namespace Blizzard.Assemblies.CoreModule
         {
 
             GameObject canvas = GameObject.Find("MainMenuCanvas");
-            GameObject temp = GameObject.Instantiate(askObject, canvas.transform);
-            temp.SetActive(true);
-            temp.transform.SetAsLastSibling();
-            Button okButton = temp.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").GetComponent<Button>();
-            okButton.onClick.AddListener(() =>
+            GameObject popup = GameObject.Instantiate(askObject, canvas.transform);
+            popup.SetActive(true);
+            popup.transform.SetAsLastSibling();
+            Button dontInstallButton = popup.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").GetComponent<Button>();
+            dontInstallButton.onClick.AddListener(() =>
             {
                 // The Ok button is labelled "Dont Install", so it only deletes the bundled folder.
                 Directory.Delete("Blizzard/blzinit", true);
-                GameObject.Destroy(temp);
+                GameObject.Destroy(popup);
             });
             // The cloned button created in CreateAsk is found by Unity's "(Clone)" suffix and is
             // labelled "Install".
-            Button skipButton = temp.transform.Find("Popup/Body/Buttons/Button - Classic - Ok(Clone)").GetComponent<Button>();
-            skipButton.onClick.AddListener(() =>
+            Button installButton = popup.transform.Find("Popup/Body/Buttons/Button - Classic - Ok(Clone)").GetComponent<Button>();
+            installButton.onClick.AddListener(() =>
             {
                 // An existing mod file is left untouched, since File.Copy without overwrite would
                 // throw.
@@ -146,7 +146,7 @@ namespace Blizzard.Assemblies.CoreModule
 
                 }
                 Directory.Delete("Blizzard/blzinit", true);
-                GameObject.Destroy(temp);
+                GameObject.Destroy(popup);
             });
         }
 
@@ -173,14 +173,14 @@ namespace Blizzard.Assemblies.CoreModule
             askObject.ClearI2Loc();
             TMP_Text text = askObject.transform.Find("Popup/Body/Body - Text").GetComponent<TextMeshProUGUI>();
             text.text = "This is a new instance of blizzard, you have the option to install additional mods. Such as the 3S & MRG.";
-            GameObject yesButton = askObject.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").gameObject;
-            TMP_Text yesButtonText = yesButton.transform.Find("Text").GetComponent<TextMeshProUGUI>();
-            yesButtonText.text = "Dont Install";
+            GameObject dontInstallButton = askObject.transform.Find("Popup/Body/Buttons/Button - Classic - Ok").gameObject;
+            TMP_Text dontInstallText = dontInstallButton.transform.Find("Text").GetComponent<TextMeshProUGUI>();
+            dontInstallText.text = "Dont Install";
 
             // The clone keeps the Ok button's listeners and name with "(Clone)", which Ask relies
             // on to find it.
-            TMP_Text no = GameObject.Instantiate(yesButton, yesButton.transform.parent).transform.Find("Text").GetComponent<TextMeshProUGUI>();
-            no.text = "Install";
+            TMP_Text installText = GameObject.Instantiate(dontInstallButton, dontInstallButton.transform.parent).transform.Find("Text").GetComponent<TextMeshProUGUI>();
+            installText.text = "Install";
         }
     }
 
@@ -191,9 +191,9 @@ namespace Blizzard.Assemblies.CoreModule
             SceneManager.sceneLoaded += SceneManager_sceneLoaded;
         }
 
-        void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+        void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
         {
-            if (arg0.name == "UI")
+            if (scene.name == "UI")
             {
                 Build();
                 // Unsubscribes after the first UI scene load so the menu is built only once.
@@ -246,17 +246,17 @@ namespace Blizzard.Assemblies.CoreModule
             });
             TMP_Text text = content.transform.Find("Title/Title").GetComponent<TextMeshProUGUI>();
             text.text = "Configuration";
-            GameObject viewport = content.transform.Find("Scroll View (1)/Viewport/Items").gameObject;
+            GameObject items = content.transform.Find("Scroll View (1)/Viewport/Items").gameObject;
 
             // A row and one item are copied before clearing so they can serve as templates for the
             // new content.
-            GameObject lineWidget = GameObject.Instantiate(viewport.transform.GetChild(0)).gameObject;
-            viewport.ClearChildren();
+            GameObject lineWidget = GameObject.Instantiate(items.transform.GetChild(0)).gameObject;
+            items.ClearChildren();
             // Parent is set after ClearChildren, because Destroy is deferred and the new row would
             // otherwise be destroyed too.
-            lineWidget.transform.parent = viewport.transform;
+            lineWidget.transform.parent = items.transform;
 
-            GameObject template2 = GameObject.Instantiate(lineWidget.transform.GetChild(0)).gameObject;
+            GameObject itemTemplate = GameObject.Instantiate(lineWidget.transform.GetChild(0)).gameObject;
             lineWidget.ClearChildren();
 
             lineWidget.transform.localScale = new Vector3(1, 1, 1);
@@ -274,7 +274,7 @@ namespace Blizzard.Assemblies.CoreModule
                 }
             }
 
-            Inflate(lineWidget, template2, content);
+            Inflate(lineWidget, itemTemplate, content);
         }
 
         void Inflate(GameObject lineWidget, GameObject template, GameObject content)
@@ -290,7 +290,7 @@ namespace Blizzard.Assemblies.CoreModule
             {
 
                 // Only props flagged as configuration props get a slot in this menu.
-                if (prop .IsConfigurationProp == false) continue;
+                if (prop.IsConfigurationProp == false) continue;
                 // Inflate props
                 GameObject propWidget = GameObject.Instantiate(template, lineWidget.transform);
                 // count gives each widget its slot index within the category.
