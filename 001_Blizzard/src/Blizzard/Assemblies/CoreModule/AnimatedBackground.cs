@@ -10,7 +10,7 @@ namespace Blizzard.Assemblies.CoreModule
 {
     public class AnimatedBackground : MonoBehaviour
     {
-        private float delayFPS = 10f;
+        private float framesPerSecond = 10f;
         private Image targetImage;
         private List<Sprite> sprites;
         private int currentFrame = 0;
@@ -65,7 +65,7 @@ namespace Blizzard.Assemblies.CoreModule
             {
                 targetImage.sprite = sprites[currentFrame];
                 // At 10 frames per second each frame stays for 0.1 seconds.
-                yield return new WaitForSeconds(1f / delayFPS);
+                yield return new WaitForSeconds(1f / framesPerSecond);
                 // Wraps back to frame 0 after the last frame so the animation loops until the
                 // object is destroyed.
                 currentFrame = (currentFrame + 1) % sprites.Count;

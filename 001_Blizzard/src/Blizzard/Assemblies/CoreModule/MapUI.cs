@@ -18,7 +18,7 @@ namespace Blizzard.Assemblies.CoreModule
       GameObject newButton = UnityEngine.Object.Instantiate(GameObject.Find(buttonTemplate), GameObject.Find(leftParent).transform);
       // Removes the copied UIModuleToolbox so the clone does not carry over Settings button
       // behaviour.
-      UnityEngine.Object.Destroy(newButton.GetComponent<global::UIModuleToolbox>());
+      UnityEngine.Object.Destroy(newButton.GetComponent<UIModuleToolbox>());
 
       Button buttonComponent = newButton.GetComponent<Button>();
       buttonComponent.onClick.RemoveAllListeners();

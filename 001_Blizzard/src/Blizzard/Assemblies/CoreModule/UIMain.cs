@@ -21,9 +21,9 @@ namespace Blizzard.Assemblies.CoreModule
       SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
-    private static void OnSceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-      if (arg0.name == "MainMenu")
+      if (scene.name == "MainMenu")
       {
         InitUI();
       }
@@ -70,7 +70,6 @@ namespace Blizzard.Assemblies.CoreModule
       GameObject.Find("MainMenuCanvas/Main menu/Left/Logo/Icon").GetComponent<Image>().sprite = BlizzardData.IS_BETA ? ModLoader.mainModSprites.BetaLogoOverride : ModLoader.mainModSprites.LogoOverride;
 
       GameObject mainMenuBackground = GameObject.Find("MainMenuCanvas/Main menu - Background/Background");
-      AspectRatioFitter mainMenuBackgroundAspectRatio = mainMenuBackground.GetComponent<AspectRatioFitter>();
       Image mainMenuBackgroundImage = mainMenuBackground.GetComponent<Image>();
 
       mainMenuBackgroundImage.sprite = ModLoader.mainModSprites.GetSpriteFromContent("mainmenu.background");
