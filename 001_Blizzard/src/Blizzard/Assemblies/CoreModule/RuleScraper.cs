@@ -203,15 +203,15 @@ namespace Blizzard.Assemblies.CoreModule
     public static void Scrape()
     {
       GameObject graphicsButton = GameObject.Find($"{CanvasRootPath}Menu/Button - Settings - Graphics");
-      GameObject parentExist = GameObject.Find(MenuPath);
+      GameObject menu = GameObject.Find(MenuPath);
 
-      if (graphicsButton == null || parentExist == null)
+      if (graphicsButton == null || menu == null)
       {
         BlizzardRuntimeLogger.Debug("Required UI elements not found!");
         return;
       }
 
-      var instance = UnityEngine.Object.Instantiate(graphicsButton, parentExist.transform);
+      var instance = UnityEngine.Object.Instantiate(graphicsButton, menu.transform);
       instance.name = RulesButtonName;
       instance.transform.Find("Text").GetComponent<TextMeshProUGUI>().text = "Mod Settings";
       var button = instance.GetComponent<Button>();

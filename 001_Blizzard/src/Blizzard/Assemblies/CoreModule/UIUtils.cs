@@ -19,23 +19,23 @@ namespace Blizzard.Assemblies.CoreModule
     /// </summary>
     internal static GameObject CreateRuleTemplate(Transform parent, string settingName, string text)
     {
-      GameObject source = UnityEngine.Object.Instantiate(GameObject.Find(RULE_PATH), parent);
+      GameObject row = UnityEngine.Object.Instantiate(GameObject.Find(RULE_PATH), parent);
 
-      source.name = $"Widget - Setting List - {settingName}";
-      UnityEngine.Object.Destroy(source.GetComponent<WidgetSettingList>());
-      GameObject content = source.transform.Find("Content/Name").gameObject;
+      row.name = $"Widget - Setting List - {settingName}";
+      UnityEngine.Object.Destroy(row.GetComponent<WidgetSettingList>());
+      GameObject content = row.transform.Find("Content/Name").gameObject;
       UnityEngine.Object.Destroy(content.GetComponent<I2.Loc.Localize>());
       content.GetComponent<TextMeshProUGUI>().text = settingName;
 
-      var nextButton = source.transform.Find("Content/Value/Next").GetComponent<Button>();
-      var previousButton = source.transform.Find("Content/Value/Previous").GetComponent<Button>();
-      var valueUI = source.transform.Find("Content/Value/Button/Text").GetComponent<TextMeshProUGUI>();
+      var nextButton = row.transform.Find("Content/Value/Next").GetComponent<Button>();
+      var previousButton = row.transform.Find("Content/Value/Previous").GetComponent<Button>();
+      var valueUI = row.transform.Find("Content/Value/Button/Text").GetComponent<TextMeshProUGUI>();
 
       nextButton.onClick.RemoveAllListeners();
       previousButton.onClick.RemoveAllListeners();
       valueUI.text = text;
 
-      return source;
+      return row;
     }
 
     /// <summary>
@@ -55,11 +55,11 @@ namespace Blizzard.Assemblies.CoreModule
     /// </summary>
     internal static void UpdateVersionText(string newText)
     {
-      GameObject _version = GameObject.Find(VERSION_ROOT_1);
-      GameObject _version2 = GameObject.Find(VERSION_ROOT_2);
+      GameObject version = GameObject.Find(VERSION_ROOT_1);
+      GameObject version2 = GameObject.Find(VERSION_ROOT_2);
 
-      _version.GetComponent<TextMeshProUGUI>().text = BlizzardData.VERSION_TEXT;
-      _version2.GetComponent<TextMeshProUGUI>().text = BlizzardData.VERSION_TEXT;
+      version.GetComponent<TextMeshProUGUI>().text = BlizzardData.VERSION_TEXT;
+      version2.GetComponent<TextMeshProUGUI>().text = BlizzardData.VERSION_TEXT;
     }
   }
 }
