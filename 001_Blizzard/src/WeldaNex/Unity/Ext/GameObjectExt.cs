@@ -17,8 +17,8 @@ namespace WeldaNex.Unity.Ext
         public static void ClearI2Loc(this GameObject obj) {
             // Collects every Localize component below the object so localization cannot overwrite
             // text set afterwards.
-            Object[] objectss = obj.GetComponentsInChildren<I2.Loc.Localize>();
-            objectss.DestroyAll();
+            Object[] localizeComponents = obj.GetComponentsInChildren<I2.Loc.Localize>();
+            localizeComponents.DestroyAll();
         }
     }
 }

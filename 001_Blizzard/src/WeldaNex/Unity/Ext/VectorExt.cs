@@ -8,9 +8,9 @@ namespace WeldaNex.Unity.Ext
         /// Rounds to the nearest multiple of gridSize, e.g. 7.4 with grid 5 gives 5 and 7.6 gives
         /// 10; a zero grid divides by zero.
         /// </summary>
-        private static float Step(float vec, float gridSize)
+        private static float Step(float value, float gridSize)
         {
-            return Mathf.Round(vec / gridSize) * gridSize;
+            return Mathf.Round(value / gridSize) * gridSize;
         }
 
         public static Vector2 Stepify(this Vector2 vector, float gridSize)
