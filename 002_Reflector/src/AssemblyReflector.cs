@@ -59,7 +59,7 @@ namespace Reflector
                     {
                         // Every token before the last two is a modifier; ones the switch does not
                         // list, such as a type name, are ignored.
-                        var visibility = parts.Take(parts.Length - 2).ToArray();
+                        var modifiers = parts.Take(parts.Length - 2).ToArray();
                         var fieldName = parts[parts.Length - 2];
                         var value = parts.Last();
 
@@ -69,9 +69,9 @@ namespace Reflector
                         // nothing when neither Static nor Instance is set.
                         BindingFlags flags = BindingFlags.Default;
 
-                        foreach (var vis in visibility)
+                        foreach (var modifier in modifiers)
                         {
-                            switch (vis.ToLower())
+                            switch (modifier.ToLower())
                             {
                                 case "public":
                                     flags |= BindingFlags.Public;
@@ -101,7 +101,7 @@ namespace Reflector
                             convertedValue = field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value) : Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture);
                             if (field.FieldType == typeof(bool))
                             {
-                                convertedValue = bool.Parse(value) as object;
+                                convertedValue = bool.Parse(value);
                             }
                             else if (field.FieldType == typeof(double) || field.FieldType == typeof(float))
                             {
